@@ -1,0 +1,30 @@
+using System;
+namespace redJSBuilder
+{
+    public partial class App : System.Windows.Application
+    {
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        public void InitializeComponent()
+        {
+            this.StartupUri = new System.Uri("MainWindow.xaml", System.UriKind.Relative);
+        }
+        [System.STAThreadAttribute()]
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        public static void Main(string[] args)
+        {
+            foreach (string arg in args)
+            {
+                if (arg == "tray")
+                {
+                    redJSBuilder.MainWindow.tray = true;
+                }
+            }
+
+            App app = new App();
+            app.InitializeComponent();
+            app.Run();
+        }
+    }
+}
