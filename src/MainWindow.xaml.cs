@@ -107,6 +107,7 @@ namespace redJSBuilder
 
         void setWatcher()
         {
+            if ( fsw != null ) fsw.Dispose();
             if ( Directory.Exists( options.Sources ) )
             {
                 fsw = new FileSystemWatcher( options.Sources );
@@ -250,6 +251,7 @@ namespace redJSBuilder
                 options.Sources = fb.SelectedPath;
                 // Set directly because the binding to Sources is OneWay.
                 textBoxSources.Text = fb.SelectedPath;
+                setWatcher();
             }
         }
 
