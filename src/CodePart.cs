@@ -69,8 +69,9 @@ namespace redJSBuilder
             IsEnabled = !r;
             RequireCollection = new CodePartCollection();
             bool draft = Name.StartsWith("_") && !Options.instance().IncludeDrafts;
-            Flag = !draft && (File.Exists(path) || System.IO.Directory.Exists(path));
-            IsDirectory = Flag && System.IO.Directory.Exists(path);
+            bool folder = System.IO.Directory.Exists(path);
+            Flag = !draft && (folder || File.Exists(path));
+            IsDirectory = Flag && folder;
             Content = Flag && !IsDirectory ? fileReader(path) : "";
         }
 
