@@ -108,17 +108,23 @@ namespace redJSBuilder
         }
         /// <summary>
         /// Require targets pass true and include targets pass the default false, as do directory
-        /// entries. Directory.GetFiles lists files only, so subfolders are not added.
+        /// entries. Directory.GetFiles lists files only, so subfolders are not added. chain holds
+        /// the full paths of the parts that lead here: a part met again on it (a cycle) is not
+        /// followed, so it has no children and r stays null.
         /// </summary>
-        public CodePart GetCodePartsTree(string path, bool r = false)
+        public CodePart GetCodePartsTree(string path, bool r = false, List<string> chain = null)
         {
             CodePart cp = new CodePart(path, r);
+            string fullPath = cp.Flag ? Path.GetFullPath(path) : path;
+            if (chain == null) chain = new List<string>();
+            if (chain.Contains(fullPath)) return cp;
+            chain.Add(fullPath);
             if (cp.IsDirectory)
             {
                 string[] filesAndFolders = Directory.GetFiles(cp.Path);
                 foreach (string s in filesAndFolders)
                 {
-                    CodePart cpTmp = GetCodePartsTree(s);
+                    CodePart cpTmp = GetCodePartsTree(s, false, chain);
                     cp.RequireCollection.Add(cpTmp);
                 }
             }
@@ -133,7 +139,7 @@ namespace redJSBuilder
                     string tmp = getPath(p, cp.Directory);
                     if (tmp != "")
                     {
-                        CodePart cpTmp = GetCodePartsTree(tmp, true);
+                        CodePart cpTmp = GetCodePartsTree(tmp, true, chain);
                         cp.RequireCollection.Add(cpTmp);
                     }
                 }
@@ -143,20 +149,23 @@ namespace redJSBuilder
                     string tmp = getPath(p, cp.Directory);
                     if (tmp != "")
                     {
-                        CodePart cpTmp = GetCodePartsTree(tmp);
+                        CodePart cpTmp = GetCodePartsTree(tmp, false, chain);
                         cp.RequireCollection.Add(cpTmp);
                     } 
                 }
             }
+            chain.Remove(fullPath);
             return cp;
         }
         /// <summary>
         /// Directories concatenate only their checked children, in the order Directory.GetFiles
         /// returned them. Files replace each directive with the expanded target. Any missing
-        /// required part sets error, and build then writes nothing.
+        /// required part sets error, and build then writes nothing. A part met again inside
+        /// itself is already being built and gives nothing.
         /// </summary>
         private string get(CodePart cp)
         {
+            if (!cp.IsDirectory && cp.r == null) return "";
             string rawDataText = cp.Content;
             if (cp.IsDirectory)
             {

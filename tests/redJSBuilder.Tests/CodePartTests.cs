@@ -57,6 +57,17 @@ namespace redJSBuilder.Tests
         }
 
         [Fact]
+        public void PartMetAgainInACycleIsNotFollowed()
+        {
+            File.WriteAllText(Path.Combine(dir, "main.js"), "// @require lib/c.js\r\n");
+            File.WriteAllText(Path.Combine(dir, "lib", "c.js"), "// @require ../main.js\r\n");
+            CodePart again = builder.GetCodePartsTree(Path.Combine(dir, "main.js"), true).RequireCollection[0].RequireCollection[0];
+            Assert.Equal("main.js", again.Name);
+            Assert.True(again.Flag);
+            Assert.Empty(again.RequireCollection);
+        }
+
+        [Fact]
         public void FolderPartHoldsItsFilesAndNoContent()
         {
             CodePart folder = builder.GetCodePartsTree(Path.Combine(dir, "lib"));
