@@ -223,8 +223,8 @@ namespace redJSBuilder
         {
             if (UnixTimeNow() - lastBuildingTime > 100)
             {
-                // error is static and only set by get(), so it must be cleared here or one failed
-                // build would block every later one.
+                // error is static and set by get() and by a failed write, so it must be cleared
+                // here or one failed build would block every later one.
                 error = false;
                 lastOutputs = new StringCollection();
                 if (codeParts.Count > 0)
@@ -258,21 +258,27 @@ namespace redJSBuilder
                         }
                         foreach (string op in options.Outputs)
                         {
+                            string outpath = op + Options.ds + filename;
                             try
                             {
-                                string outpath = op + Options.ds + filename;
-                                // The path is recorded before the write, so it stays in
-                                // lastOutputs even if that folder fails. A failing folder is
-                                // skipped and the other folders are still written.
+                                // The path is recorded before the write, as the write's own
+                                // change events may come before it ends. A failing folder is
+                                // taken out again and reported, and the other folders are
+                                // still written.
                                 lastOutputs.Add(outpath);
                                 using (StreamWriter outputFile = new StreamWriter(outpath))
                                 {
                                     outputFile.Write(rawDataText);
                                 }
                             }
-                            catch (Exception) { }
+                            catch (Exception ex)
+                            {
+                                lastOutputs.Remove(outpath);
+                                NotificationAreaIcon.notifyIcon.ShowBalloonTip(1000, "Building", "Output not written: " + ex.Message, System.Windows.Forms.ToolTipIcon.Error);
+                                error = true;
+                            }
                         }
-                        NotificationAreaIcon.notifyIcon.ShowBalloonTip(1000, "Building", "Builded successfully!", System.Windows.Forms.ToolTipIcon.Info);
+                        if (!error) NotificationAreaIcon.notifyIcon.ShowBalloonTip(1000, "Building", "Builded successfully!", System.Windows.Forms.ToolTipIcon.Info);
 
                     }
                 }
