@@ -76,11 +76,12 @@ namespace redJSBuilder
         public void refresh()
         {
             string sfpath = getPath(options.StartFile);
-            CodePart cp = GetCodePartsTree(sfpath, true);
+            // Until Sources is chosen, sfpath is "\", the root of the drive: no tree is read then.
+            CodePart cp = options.Sources.Length > 0 ? GetCodePartsTree(sfpath, true) : null;
             CodePartCollection cpc = new CodePartCollection();
             // Only a root with Flag set is shown. Otherwise the collection stays empty and build
             // reports that there are no components.
-            if (cp.Flag)
+            if (cp != null && cp.Flag)
             {
                 cpc.Add(cp);
             }
