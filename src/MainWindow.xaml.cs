@@ -100,8 +100,8 @@ namespace redJSBuilder
                     CodePart.fileReader( options.StartUpPath+ Options.ds +"readme.md" );
 
                 refreshPanel();
-            } catch ( Exception ) {
-                MessageBox.Show( "Oops! Some error occured." );
+            } catch ( Exception ex ) {
+                MessageBox.Show( "Oops! Some error occured.\n" + ex.Message );
             }
         }
 
