@@ -10,18 +10,12 @@ namespace redJSBuilder
 {
     class Builder : INotifyPropertyChanged
     {
-        private PropertyChangedEventHandler m;
-
-        public event PropertyChangedEventHandler PropertyChanged
-        {
-            add { m = (PropertyChangedEventHandler)Delegate.Combine(m, value); }
-            remove { m = (PropertyChangedEventHandler)Delegate.Remove(m, value); }
-        }
+        public event PropertyChangedEventHandler PropertyChanged;
         private void NotifyPropertyChanged(String info)
         {
-            if (m != null)
+            if (PropertyChanged != null)
             {
-                m(this, new PropertyChangedEventArgs(info));
+                PropertyChanged(this, new PropertyChangedEventArgs(info));
             }
         }
         
