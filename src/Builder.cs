@@ -73,9 +73,9 @@ namespace redJSBuilder
             // Until Sources is chosen, sfpath is "\", the root of the drive: no tree is read then.
             CodePart cp = options.Sources.Length > 0 ? GetCodePartsTree(sfpath, true) : null;
             CodePartCollection cpc = new CodePartCollection();
-            // Only a root with Flag set is shown. Otherwise the collection stays empty and build
+            // Only a found root is shown. Otherwise the collection stays empty and build
             // reports that there are no components.
-            if (cp != null && cp.Flag)
+            if (cp != null && cp.Found)
             {
                 cpc.Add(cp);
             }
@@ -110,7 +110,7 @@ namespace redJSBuilder
         public CodePart GetCodePartsTree(string path, bool r = false, List<string> chain = null)
         {
             CodePart cp = new CodePart(path, r);
-            string fullPath = cp.Flag ? Path.GetFullPath(path) : path;
+            string fullPath = cp.Found ? Path.GetFullPath(path) : path;
             if (chain == null) chain = new List<string>();
             if (chain.Contains(fullPath)) return cp;
             chain.Add(fullPath);
@@ -178,7 +178,7 @@ namespace redJSBuilder
                 {
                     string p = m.Groups[1].ToString();
                     CodePart c = cp.RequireCollection.getCpByRelativePath(p);
-                    if (!c.Flag)
+                    if (!c.Found)
                     {
                         NotificationAreaIcon.notifyIcon.ShowBalloonTip(1000, "Building", "Required part not found: " + p, System.Windows.Forms.ToolTipIcon.Error);
                         error = true;
@@ -189,9 +189,9 @@ namespace redJSBuilder
                 {
                     string p = m.Groups[1].ToString();
                     CodePart c = cp.RequireCollection.getCpByRelativePath(p);
-                    // This reports an error only when the part has no Flag and is still checked.
+                    // This reports an error only when the part is not found and is still checked.
                     // An unchecked include is replaced by an empty string.
-                    if (!(c.Flag || !c.IsRequired))
+                    if (!(c.Found || !c.IsRequired))
                     {
                         NotificationAreaIcon.notifyIcon.ShowBalloonTip(1000, "Building", "Required part not found: " + p, System.Windows.Forms.ToolTipIcon.Error);
                         error = true;

@@ -27,7 +27,7 @@ namespace redJSBuilder
         public string Name { get; private set; }
         public string Directory { get; private set; }
         public bool IsDirectory { get; private set; }
-        public bool Flag { get; private set; }
+        public bool Found { get; private set; }
         public string Content { get; private set; }
         public bool IsEnabled { get; private set; }
         public CodePartCollection RequireCollection { get; private set; }
@@ -70,9 +70,9 @@ namespace redJSBuilder
             RequireCollection = new CodePartCollection();
             bool draft = Name.StartsWith("_") && !Options.instance().IncludeDrafts;
             bool folder = System.IO.Directory.Exists(path);
-            Flag = !draft && (folder || File.Exists(path));
-            IsDirectory = Flag && folder;
-            Content = Flag && !IsDirectory ? fileReader(path) : "";
+            Found = !draft && (folder || File.Exists(path));
+            IsDirectory = Found && folder;
+            Content = Found && !IsDirectory ? fileReader(path) : "";
         }
 
         public static string fileReader(string path)

@@ -34,9 +34,9 @@ namespace redJSBuilder.Tests
         public void TreeFollowsDirectivesAndMarksMissingParts()
         {
             CodePart root = builder.GetCodePartsTree(Path.Combine(dir, "main.js"), true);
-            Assert.True(root.Flag);
+            Assert.True(root.Found);
             Assert.Equal(new[] { "a.js", "missing.js", "b.js", "_draft.js" }, root.RequireCollection.Select(c => c.Name));
-            Assert.Equal(new[] { true, false, true, false }, root.RequireCollection.Select(c => c.Flag));
+            Assert.Equal(new[] { true, false, true, false }, root.RequireCollection.Select(c => c.Found));
             Assert.Equal(new[] { true, true, false, false }, root.RequireCollection.Select(c => c.IsRequired));
             Assert.Equal(new[] { false, false, true, true }, root.RequireCollection.Select(c => c.IsEnabled));
             Assert.Equal(new[] { "a();", "", "b();", "" }, root.RequireCollection.Select(c => c.Content));
@@ -52,7 +52,7 @@ namespace redJSBuilder.Tests
         {
             Options.instance().IncludeDrafts = true;
             CodePart draft = builder.GetCodePartsTree(Path.Combine(dir, "main.js"), true).RequireCollection[3];
-            Assert.True(draft.Flag);
+            Assert.True(draft.Found);
             Assert.Equal("draft();", draft.Content);
         }
 
@@ -63,7 +63,7 @@ namespace redJSBuilder.Tests
             File.WriteAllText(Path.Combine(dir, "lib", "c.js"), "// @require ../main.js\r\n");
             CodePart again = builder.GetCodePartsTree(Path.Combine(dir, "main.js"), true).RequireCollection[0].RequireCollection[0];
             Assert.Equal("main.js", again.Name);
-            Assert.True(again.Flag);
+            Assert.True(again.Found);
             Assert.Empty(again.RequireCollection);
         }
 
@@ -71,7 +71,7 @@ namespace redJSBuilder.Tests
         public void FolderPartHoldsItsFilesAndNoContent()
         {
             CodePart folder = builder.GetCodePartsTree(Path.Combine(dir, "lib"));
-            Assert.True(folder.Flag);
+            Assert.True(folder.Found);
             Assert.True(folder.IsDirectory);
             Assert.Equal("", folder.Content);
             Assert.Equal(new[] { "a.js", "b.js" }, folder.RequireCollection.Select(c => c.Name).OrderBy(n => n));
