@@ -105,11 +105,11 @@ namespace redJSBuilder
         /// Require targets pass true and include targets pass the default false, as do directory
         /// entries. Directory.GetFiles lists files only, so subfolders are not added. chain holds
         /// the full paths of the parts that lead here: a part met again on it (a cycle) is not
-        /// followed, so it has no children and r stays null.
+        /// followed, so it has no children and requireMatches stays null.
         /// </summary>
-        public CodePart GetCodePartsTree(string path, bool r = false, List<string> chain = null)
+        public CodePart GetCodePartsTree(string path, bool required = false, List<string> chain = null)
         {
-            CodePart cp = new CodePart(path, r);
+            CodePart cp = new CodePart(path, required);
             string fullPath = cp.Found ? Path.GetFullPath(path) : path;
             if (chain == null) chain = new List<string>();
             if (chain.Contains(fullPath)) return cp;
@@ -125,10 +125,10 @@ namespace redJSBuilder
             }
             else
             {
-                cp.r = CodePart.require.Matches(cp.Content);
-                cp.i = CodePart.include.Matches(cp.Content);
+                cp.requireMatches = CodePart.require.Matches(cp.Content);
+                cp.includeMatches = CodePart.include.Matches(cp.Content);
                 
-                foreach (System.Text.RegularExpressions.Match m in cp.r)
+                foreach (System.Text.RegularExpressions.Match m in cp.requireMatches)
                 {
                     string p = m.Groups[1].ToString().Trim();
                     string tmp = getPath(p, cp.Directory);
@@ -138,7 +138,7 @@ namespace redJSBuilder
                         cp.RequireCollection.Add(cpTmp);
                     }
                 }
-                foreach (System.Text.RegularExpressions.Match m in cp.i)
+                foreach (System.Text.RegularExpressions.Match m in cp.includeMatches)
                 {
                     string p = m.Groups[1].ToString().Trim();
                     string tmp = getPath(p, cp.Directory);
@@ -160,7 +160,7 @@ namespace redJSBuilder
         /// </summary>
         private string get(CodePart cp)
         {
-            if (!cp.IsDirectory && cp.r == null) return "";
+            if (!cp.IsDirectory && cp.requireMatches == null) return "";
             string rawDataText = cp.Content;
             if (cp.IsDirectory)
             {
@@ -174,7 +174,7 @@ namespace redJSBuilder
             }
             else
             {
-                foreach (System.Text.RegularExpressions.Match m in cp.r)
+                foreach (System.Text.RegularExpressions.Match m in cp.requireMatches)
                 {
                     string p = m.Groups[1].ToString();
                     CodePart c = cp.RequireCollection.getCpByRelativePath(p);
@@ -185,7 +185,7 @@ namespace redJSBuilder
                     }
                     else rawDataText = rawDataText.Replace(m.Groups[0].ToString(), get(c));
                 }
-                foreach (System.Text.RegularExpressions.Match m in cp.i)
+                foreach (System.Text.RegularExpressions.Match m in cp.includeMatches)
                 {
                     string p = m.Groups[1].ToString();
                     CodePart c = cp.RequireCollection.getCpByRelativePath(p);

@@ -31,8 +31,8 @@ namespace redJSBuilder
         public string Content { get; private set; }
         public bool IsEnabled { get; private set; }
         public CodePartCollection RequireCollection { get; private set; }
-        public MatchCollection r;
-        public MatchCollection i;
+        public MatchCollection requireMatches;
+        public MatchCollection includeMatches;
 
         private bool isRequired;
         public bool IsRequired
@@ -56,17 +56,17 @@ namespace redJSBuilder
         }
 
         /// <summary>
-        /// r is true for require targets and the start file: such a part is checked and can't be
-        /// unchecked. A draft, a part whose name starts with "_", counts as not found while the
-        /// option Include drafts is off.
+        /// required is true for require targets and the start file: such a part is checked and
+        /// can't be unchecked. A draft, a part whose name starts with "_", counts as not found
+        /// while the option Include drafts is off.
         /// </summary>
-        public CodePart(string path, bool r)
+        public CodePart(string path, bool required)
         {
             Path = path;
             Name = System.IO.Path.GetFileName(path);
             Directory = System.IO.Path.GetDirectoryName(path);
-            IsRequired = r;
-            IsEnabled = !r;
+            IsRequired = required;
+            IsEnabled = !required;
             RequireCollection = new CodePartCollection();
             bool draft = Name.StartsWith("_") && !Options.instance().IncludeDrafts;
             bool folder = System.IO.Directory.Exists(path);

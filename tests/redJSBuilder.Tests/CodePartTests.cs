@@ -42,7 +42,7 @@ namespace redJSBuilder.Tests
             Assert.Equal(new[] { "a();", "", "b();", "" }, root.RequireCollection.Select(c => c.Content));
 
             // Builder looks parts up by the directive's path as written, spaces and CR included.
-            string written = root.i[0].Groups[1].ToString();
+            string written = root.includeMatches[0].Groups[1].ToString();
             Assert.Same(root.RequireCollection[2], root.RequireCollection.getCpByRelativePath(written));
             Assert.Null(root.RequireCollection.getCpByRelativePath("lib/c.js"));
         }
