@@ -116,8 +116,8 @@ namespace redJSBuilder
             chain.Add(fullPath);
             if (cp.IsDirectory)
             {
-                string[] filesAndFolders = Directory.GetFiles(cp.Path);
-                foreach (string s in filesAndFolders)
+                string[] files = Directory.GetFiles(cp.Path);
+                foreach (string s in files)
                 {
                     CodePart cpTmp = GetCodePartsTree(s, false, chain);
                     cp.RequireCollection.Add(cpTmp);
